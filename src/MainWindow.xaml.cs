@@ -105,6 +105,7 @@ namespace Demo
 
                 // show the reader
                 creader.Content = reader;
+                creader.Visibility = System.Windows.Visibility.Visible;
                 // The callback can be attached only after composition, because before it reader is
                 // still null.
                 reader.QueryThread = new QueryMessageThreadHanlder(OnQueryThread);
