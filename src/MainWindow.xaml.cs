@@ -38,7 +38,7 @@ namespace Demo
             InitializeComponent();
 
             // register the transition component request to select a folder
-            this.AddHandler(ComponentEvents.TransCompSelectFolderEvent, new TransCompSelectFolderEventHandler(OnDepositionSelectFolder));
+            this.AddHandler(ComponentEvents.TransCompSelectFolderEvent, new TransCompSelectFolderEventHandler(OnTransCompSelectFolder));
 
             // if available use the plugin directory of the debug folder of the reader
             // project
@@ -159,7 +159,7 @@ namespace Demo
             }
         }
 
-        private void OnDepositionSelectFolder(object sender, TransCompSelectFolderEventArgs e)
+        private void OnTransCompSelectFolder(object sender, TransCompSelectFolderEventArgs e)
         {
             FolderBrowserDialog dlg = new FolderBrowserDialog();
             dlg.Description = e.EventTitle;
